@@ -1,4 +1,4 @@
-using PriledexEntity.PriledexUnit;
+using static PriledexEntity.PriledexUnit;
 using Extensions.System;
 using System;
 using UnityEngine;

@@ -113,7 +113,7 @@ public class RewardCapsuleItemPopup : Popup {
                     }
                     MessageBoxPopup popup = PopupManager.Instance.ShowPopup<MessageBoxPopup>();
                     popup.TitleText = Localization.GetStringFormatted("Popup.RepeatedHero.Title");
-                    popup.CaptionText = Localization.GetStringFormatted("Popup.RepeatedHero.Caption", keyValue);
+                    popup.CaptionText = Localization.GetStringFormatted("Popup.RepeatedHero.Caption", (object)keyValue);
                     // The caption shows the same string that is parsed and added, so they always
                     // agree.
                     GameManager.Instance.PersistentData.gems += int.Parse(keyValue);

@@ -1,7 +1,6 @@
 using PriledexEntity;
 using TMPro;
 using UnityEngine;
-using static AdvertisementListener;
 
 /// <summary>
 /// Shows a set of rewards; they are granted only when the popup closes.

@@ -1,0 +1,238 @@
+// The start: a console program that plays Unity's part. It loads the first scene, then takes one
+// action a line from standard input as a person's taps, runs one second of game time after each,
+// and prints what a person would see.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+public static class Player
+{
+    public static void Main()
+    {
+        Start();
+        string line;
+        while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
+        {
+            Perform(line);
+        }
+        Engine.Quit();
+    }
+
+    public static void Start()
+    {
+        Engine.SceneBuilder = Scenes.Build;
+        SceneManager.LoadScene("Preloader");
+        Engine.Run(1f);
+        Print();
+    }
+
+    /// <summary>
+    /// One action: `Type.Method args`, `Type.field` (clicks that Button), `Type[i]....`, `wait N`.
+    /// </summary>
+    public static void Perform(string line)
+    {
+        line = line.Trim();
+        if (line.Length == 0 || line.StartsWith("#"))
+        {
+            return;
+        }
+        Console.WriteLine("> " + line);
+        string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        try
+        {
+            if (words[0] == "wait")
+            {
+                Engine.Run(float.Parse(words[1], CultureInfo.InvariantCulture) - 1f);
+            }
+            else
+            {
+                Act(words[0], words.Skip(1).ToArray());
+            }
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine("! " + (e is TargetInvocationException ? e.InnerException : e).Message);
+        }
+        Engine.Run(1f);
+        Print();
+    }
+
+    static void Act(string target, string[] args)
+    {
+        int dot = target.LastIndexOf('.');
+        string typeName = target.Substring(0, dot), memberName = target.Substring(dot + 1);
+        int index = 0;
+        if (typeName.EndsWith("]"))
+        {
+            int bracket = typeName.IndexOf('[');
+            index = int.Parse(typeName.Substring(bracket + 1, typeName.Length - bracket - 2));
+            typeName = typeName.Substring(0, bracket);
+        }
+        Type type = new[] { typeof(GameManager).Assembly, typeof(UFE).Assembly }.SelectMany(a => a.GetTypes())
+            .FirstOrDefault(t => t.Name == typeName) ?? throw new Exception("There is no " + typeName + ".");
+        const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+        MethodInfo method = type.GetMethods(all).FirstOrDefault(m => m.Name == memberName && m.IsPublic && m.GetParameters().Length == args.Length);
+        PropertyInfo property = type.GetProperty(memberName, all);
+        object instance = null;
+        if (!(method?.IsStatic ?? property?.GetSetMethod()?.IsStatic ?? false))
+        {
+            List<Component> open = Usable(type).ToList();
+            if (index >= open.Count)
+            {
+                throw new Exception($"No {typeName} is open" + (index > 0 ? $" at {index}." : "."));
+            }
+            instance = open[index];
+        }
+        if (method != null)
+        {
+            method.Invoke(instance, method.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray());
+        }
+        else if (property != null && args.Length == 1)
+        {
+            property.SetValue(instance, Convert(args[0], property.PropertyType));
+        }
+        else if (Scenes.Get(instance, memberName) is Button button)
+        {
+            if (!IsUsable(button))
+            {
+                throw new Exception(memberName + " cannot be used now.");
+            }
+            button.onClick.Invoke();
+        }
+        else
+        {
+            throw new Exception($"{typeName} has no {memberName} that takes {args.Length} values.");
+        }
+    }
+
+    static object Convert(string value, Type type)
+    {
+        return type.IsEnum ? Enum.Parse(type, value, true) : System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>
+    /// The live components of a type that a person can reach, in the order of the scene.
+    /// </summary>
+    static IEnumerable<Component> Usable(Type type)
+    {
+        return Resources.FindObjectsOfTypeAll<GameObject>().Where(g => g.transform.parent == null)
+            .SelectMany(g => g.GetComponentsInChildren(type)).Where(IsUsable);
+    }
+
+    /// <summary>
+    /// Active, inside no group that blocks input, and not on a button that is off.
+    /// </summary>
+    static bool IsUsable(Component component)
+    {
+        Selectable selectable = component.GetComponent<Selectable>();
+        return component.gameObject.activeInHierarchy && (selectable == null || selectable.interactable)
+            && component.GetComponentsInParent<CanvasGroup>().All(g => g.interactable);
+    }
+
+    static bool IsShown(Component component)
+    {
+        Animator animator = component.GetComponent<Animator>();
+        return IsUsable(component) && (animator == null || animator.GetBool("Shown"));
+    }
+
+    public static void Print()
+    {
+        foreach (BaseScreen screen in Usable(typeof(BaseScreen)).Where(IsShown))
+        {
+            Describe("screen", screen);
+        }
+        foreach (BaseDecoration decoration in Usable(typeof(BaseDecoration)).Where(IsShown))
+        {
+            Describe("decoration", decoration);
+        }
+        foreach (Popup popup in Usable(typeof(Popup)))
+        {
+            Describe("popup", popup);
+        }
+        foreach (Component component in Usable(typeof(CheatController)).Where(c => c.GetComponent<CanvasGroup>().alpha > 0f))
+        {
+            Console.WriteLine("panel CheatController shown");
+        }
+        foreach (RoundsFadeOff banner in Usable(typeof(RoundsFadeOff)).Where(b => b.GetComponent<Image>().color.a > 0f))
+        {
+            Console.WriteLine($"round banner alpha {banner.GetComponent<Image>().color.a:0.00}");
+        }
+        foreach (GameObject holder in Resources.FindObjectsOfTypeAll<GameObject>().Where(g => g.CompareTag("Respawn") && g.transform.childCount > 0))
+        {
+            Transform model = holder.transform.GetChild(0);
+            Console.WriteLine($"model {model.name} ({model.GetComponentInChildren<SkinnedMeshRenderer>()?.materials[0].shader?.name})");
+        }
+        if (Resources.FindObjectsOfTypeAll<GameObject>().Any(g => g.CompareTag("Lights") && !g.activeSelf))
+        {
+            Console.WriteLine("lights off");
+        }
+        List<Component> buttons = Usable(typeof(CharacterButton)).ToList();
+        if (buttons.Count > 0)
+        {
+            Console.WriteLine("character buttons: " + string.Join(", ", buttons.Cast<CharacterButton>().Select((b, i) =>
+                $"[{i}] {b.LinkedCharacter?.Name ?? "-"} Lv {((TextMeshProUGUI)Scenes.Get(b, "levelText")).text}"
+                + (b.CharacterColor == Color.black ? " (silhouette)" : ""))));
+        }
+    }
+
+    /// <summary>
+    /// A screen, decoration or popup: its texts, portraits, map nodes, counters and buttons.
+    /// </summary>
+    static void Describe(string kind, Component shown)
+    {
+        var parts = new List<string>();
+        foreach (TextMeshProUGUI text in shown.GetComponentsInChildren<TextMeshProUGUI>())
+        {
+            if (text.text.Length > 0 && text.GetComponentInParent<CharacterButton>() == null)
+            {
+                parts.Add($"{text.name}: {text.text.Replace("\n", " / ")}");
+            }
+        }
+        foreach (CharacterPortrait portrait in shown.GetComponentsInChildren<CharacterPortrait>())
+        {
+            parts.Add($"portrait {portrait.CharacterSprite?.name} {portrait.HealthRatio:P0}" + (portrait.CrossedOut ? " crossed out" : ""));
+        }
+        foreach (StoryCombatButton node in shown.GetComponentsInChildren<StoryCombatButton>())
+        {
+            parts.Add($"node {node.Identifier} vs {node.Portrait?.name}" + (node.transform.parent.name == "FinalBattleNode" ? " final" : "")
+                + (node.CrossedOut ? " traversed" : node.Interactable ? "" : " locked") + (node.Selected ? " selected" : ""));
+        }
+        foreach (ChildEnabler counter in shown.GetComponentsInChildren<ChildEnabler>())
+        {
+            parts.Add($"{counter.name} {counter.transform.Cast<Transform>().Count(c => c.gameObject.activeSelf)}");
+        }
+        foreach (FieldInfo field in AllFields(shown.GetType()))
+        {
+            if (!field.IsPublic && !field.IsDefined(typeof(SerializeField)))
+            {
+                continue;
+            }
+            object value = field.GetValue(shown);
+            GameObject control = (value as Component)?.gameObject ?? value as GameObject;
+            if (control != null && control != shown.gameObject && (value is GameObject || value is Selectable || value is CanvasGroup) && control.activeInHierarchy)
+            {
+                bool off = value is Selectable selectable && !selectable.interactable || value is CanvasGroup group && !group.blocksRaycasts;
+                parts.Add($"[{field.Name}{(off ? " off" : "")}]");
+            }
+        }
+        Console.WriteLine($"{kind} {shown.GetType().Name}: {string.Join(" | ", parts)}");
+    }
+
+    static IEnumerable<FieldInfo> AllFields(Type type)
+    {
+        for (; type != typeof(MonoBehaviour); type = type.BaseType)
+        {
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+            {
+                yield return field;
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+[Serializable]
+public class PersistentStoryChapterProgress
+{
+    public int chapterIdentifier;
+    /// <summary>
+    /// True when every node of the chapter was traversed.
+    /// </summary>
+    public bool completedInFull;
+}

@@ -1,0 +1,9 @@
+public enum PlayMode
+{
+    Versus,
+    Survival,
+    Story,
+    Practice,
+    Training,
+    Online
+}

@@ -1,0 +1,8 @@
+public enum RewardCapsuleItemType
+{
+    EnergyCapsule,
+    Gem,
+    HealCpasule,
+    PlutoniumCapsule,
+    RandomCharacter
+}
