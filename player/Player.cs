@@ -83,15 +83,26 @@ public static class Player
         object instance = null;
         if (!(method?.IsStatic ?? property?.GetSetMethod()?.IsStatic ?? false))
         {
-            List<Component> open = Usable(type).ToList();
+            List<Component> open = Open(type).ToList();
             if (index >= open.Count)
             {
                 throw new Exception($"No {typeName} is open" + (index > 0 ? $" at {index}." : "."));
             }
             instance = open[index];
+            if (!IsUsable(open[index]))
+            {
+                throw new Exception(target + " cannot be used now.");
+            }
         }
         if (method != null)
         {
+            // A method that the data binds to buttons can be called only through one of them that is on.
+            Button[] bound = (instance as Component)?.GetComponentsInChildren<Button>(true)
+                .Where(b => b.onClick.persistentCalls.Any(p => p.methodName == memberName)).ToArray();
+            if (bound?.Length > 0 && !bound.Any(IsUsable))
+            {
+                throw new Exception(memberName + " cannot be used now.");
+            }
             method.Invoke(instance, method.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray());
         }
         else if (property != null && args.Length == 1)
@@ -120,10 +131,20 @@ public static class Player
     /// <summary>
     /// The live components of a type that a person can reach, in the order of the scene.
     /// </summary>
-    static IEnumerable<Component> Usable(Type type)
+    static IEnumerable<Component> Open(Type type)
     {
         return Resources.FindObjectsOfTypeAll<GameObject>().Where(g => g.transform.parent == null)
-            .SelectMany(g => g.GetComponentsInChildren(type)).Where(IsUsable);
+            .SelectMany(g => g.GetComponentsInChildren(type)).Where(IsOpen);
+    }
+
+    /// <summary>
+    /// On a screen or decoration that is shown, or in a popup that is not closing; not a display.
+    /// </summary>
+    static bool IsOpen(Component component)
+    {
+        return component.GetComponentsInParent<Component>().All(c => c is BaseScreen || c is BaseDecoration
+            ? c.GetComponent<Animator>().GetBool("Shown") : !(c is Popup) || c.GetComponent<CanvasGroup>().interactable)
+            && !(component is CharacterButton button && !button.IsResponsive);
     }
 
     /// <summary>
@@ -133,34 +154,28 @@ public static class Player
     {
         Selectable selectable = component.GetComponent<Selectable>();
         return component.gameObject.activeInHierarchy && (selectable == null || selectable.interactable)
-            && component.GetComponentsInParent<CanvasGroup>().All(g => g.interactable);
-    }
-
-    static bool IsShown(Component component)
-    {
-        Animator animator = component.GetComponent<Animator>();
-        return IsUsable(component) && (animator == null || animator.GetBool("Shown"));
+            && component.GetComponentsInParent<CanvasGroup>().All(g => g.interactable && g.blocksRaycasts);
     }
 
     public static void Print()
     {
-        foreach (BaseScreen screen in Usable(typeof(BaseScreen)).Where(IsShown))
+        foreach (BaseScreen screen in Open(typeof(BaseScreen)))
         {
             Describe("screen", screen);
         }
-        foreach (BaseDecoration decoration in Usable(typeof(BaseDecoration)).Where(IsShown))
+        foreach (BaseDecoration decoration in Open(typeof(BaseDecoration)))
         {
             Describe("decoration", decoration);
         }
-        foreach (Popup popup in Usable(typeof(Popup)))
+        foreach (Popup popup in Open(typeof(Popup)))
         {
             Describe("popup", popup);
         }
-        foreach (Component component in Usable(typeof(CheatController)).Where(c => c.GetComponent<CanvasGroup>().alpha > 0f))
+        foreach (Component component in Open(typeof(CheatController)).Where(c => c.GetComponent<CanvasGroup>().alpha > 0f))
         {
             Console.WriteLine("panel CheatController shown");
         }
-        foreach (RoundsFadeOff banner in Usable(typeof(RoundsFadeOff)).Where(b => b.GetComponent<Image>().color.a > 0f))
+        foreach (RoundsFadeOff banner in Open(typeof(RoundsFadeOff)).Where(b => b.GetComponent<Image>().color.a > 0f))
         {
             Console.WriteLine($"round banner alpha {banner.GetComponent<Image>().color.a:0.00}");
         }
@@ -169,16 +184,19 @@ public static class Player
             Transform model = holder.transform.GetChild(0);
             Console.WriteLine($"model {model.name} ({model.GetComponentInChildren<SkinnedMeshRenderer>()?.materials[0].shader?.name})");
         }
+        if (Camera.main != null && (!Camera.main.transform.GetChild(0).gameObject.activeSelf || !Camera.main.GetComponent<cakeslice.OutlineEffect>().enabled))
+        {
+            Console.WriteLine("camera effects off");
+        }
         if (Resources.FindObjectsOfTypeAll<GameObject>().Any(g => g.CompareTag("Lights") && !g.activeSelf))
         {
             Console.WriteLine("lights off");
         }
-        List<Component> buttons = Usable(typeof(CharacterButton)).ToList();
+        List<Component> buttons = Open(typeof(CharacterButton)).ToList();
         if (buttons.Count > 0)
         {
             Console.WriteLine("character buttons: " + string.Join(", ", buttons.Cast<CharacterButton>().Select((b, i) =>
-                $"[{i}] {b.LinkedCharacter?.Name ?? "-"} Lv {((TextMeshProUGUI)Scenes.Get(b, "levelText")).text}"
-                + (b.CharacterColor == Color.black ? " (silhouette)" : ""))));
+                $"[{i}] {Portrait(b)}" + (b.CharacterColor == Color.black ? " (silhouette)" : ""))));
         }
     }
 
@@ -195,13 +213,26 @@ public static class Player
                 parts.Add($"{text.name}: {text.text.Replace("\n", " / ")}");
             }
         }
+        foreach (CharacterButton display in shown.GetComponentsInChildren<CharacterButton>().Where(b => !b.IsResponsive))
+        {
+            parts.Add($"{display.name} {Portrait(display)}");
+        }
+        foreach (Image image in shown.GetComponentsInChildren<Image>())
+        {
+            if (image.sprite != null && image.GetComponentInParent<CharacterButton>() == null && image.GetComponentInParent<CharacterPortrait>() == null
+                && image.GetComponentInParent<StoryCombatButton>() == null)
+            {
+                parts.Add($"{image.name}: {image.sprite.name}");
+            }
+        }
         foreach (CharacterPortrait portrait in shown.GetComponentsInChildren<CharacterPortrait>())
         {
             parts.Add($"portrait {portrait.CharacterSprite?.name} {portrait.HealthRatio:P0}" + (portrait.CrossedOut ? " crossed out" : ""));
         }
+        int nodeIndex = 0;
         foreach (StoryCombatButton node in shown.GetComponentsInChildren<StoryCombatButton>())
         {
-            parts.Add($"node {node.Identifier} vs {node.Portrait?.name}" + (node.transform.parent.name == "FinalBattleNode" ? " final" : "")
+            parts.Add($"[{nodeIndex++}] node {node.Identifier} vs {node.Portrait?.name}" + (node.transform.parent.name == "FinalBattleNode" ? " final" : "")
                 + (node.CrossedOut ? " traversed" : node.Interactable ? "" : " locked") + (node.Selected ? " selected" : ""));
         }
         foreach (ChildEnabler counter in shown.GetComponentsInChildren<ChildEnabler>())
@@ -219,10 +250,16 @@ public static class Player
             if (control != null && control != shown.gameObject && (value is GameObject || value is Selectable || value is CanvasGroup) && control.activeInHierarchy)
             {
                 bool off = value is Selectable selectable && !selectable.interactable || value is CanvasGroup group && !group.blocksRaycasts;
-                parts.Add($"[{field.Name}{(off ? " off" : "")}]");
+                parts.Add($"[{field.Name}{(off ? " off" : "")}{(value is Toggle toggle ? (toggle.isOn ? ": on" : ": off") : "")}]");
             }
         }
         Console.WriteLine($"{kind} {shown.GetType().Name}: {string.Join(" | ", parts)}");
+    }
+
+    static string Portrait(CharacterButton button)
+    {
+        string level = ((TextMeshProUGUI)Scenes.Get(button, "levelText")).text;
+        return (button.LinkedCharacter?.Name ?? button.CharacterSprite?.name ?? "-") + (level.Length > 0 ? " Lv " + level : "");
     }
 
     static IEnumerable<FieldInfo> AllFields(Type type)

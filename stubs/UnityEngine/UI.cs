@@ -7,9 +7,31 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
-    // Runtime listeners only; they are not serialized and not copied by Instantiate.
+    // A call set in the data (scene or prefab): serialized, so Instantiate copies and remaps it.
+    [Serializable]
+    public class PersistentCall
+    {
+        public Object target;
+        public string methodName;
+        public string argument;
+
+        internal void Invoke()
+        {
+            foreach (var c in (target as GameObject ?? ((Component)target).gameObject).GetComponents<MonoBehaviour>())
+            {
+                var m = c.GetType().GetMethod(methodName);
+                var p = m?.GetParameters();
+                if (m == null) continue;
+                m.Invoke(c, p.Length == 0 ? null : new[] { Convert.ChangeType(argument, p[0].ParameterType) });
+                return;
+            }
+        }
+    }
+
+    // Runtime listeners (not serialized, not copied by Instantiate) and persistent calls.
     public abstract class UnityEventBase<TAction> where TAction : Delegate
     {
+        public List<PersistentCall> persistentCalls = new();
         protected readonly List<TAction> calls = new();
         public void AddListener(TAction call) => calls.Add(call);
         public void RemoveListener(TAction call) => calls.Remove(call);
@@ -19,13 +41,13 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent : UnityEventBase<UnityAction>
     {
-        public void Invoke() { foreach (var c in calls.ToArray()) c(); }
+        public void Invoke() { foreach (var c in calls.ToArray()) c(); persistentCalls.ForEach(p => p.Invoke()); }
     }
 
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase<UnityAction<T0>>
     {
-        public void Invoke(T0 arg0) { foreach (var c in calls.ToArray()) c(arg0); }
+        public void Invoke(T0 arg0) { foreach (var c in calls.ToArray()) c(arg0); persistentCalls.ForEach(p => p.Invoke()); }
     }
 }
 
