@@ -117,6 +117,10 @@ public static class Player
             }
             button.onClick.Invoke();
         }
+        else if (Scenes.Get(instance, memberName) is Toggle toggle && IsUsable(toggle))
+        {
+            toggle.isOn = !toggle.isOn;
+        }
         else
         {
             throw new Exception($"{typeName} has no {memberName} that takes {args.Length} values.");

@@ -56,6 +56,30 @@ public class FightManager : MonoBehaviour
         StartCoroutine(StartPreparingFight(playerCharacter, foeCharacter, stageIdentifier, foeLevel, costsEnergy));
     }
 
+    /// <summary>
+    /// The same request, answered once through the callbacks instead of the events.
+    /// </summary>
+    public void RequestFight(int playerCharacter, int foeCharacter, int stageIdentifier, Action onReady, Action<string> onFail)
+    {
+        Action ready = null;
+        Action<string> fail = null;
+        ready = () =>
+        {
+            OnFightPreparationReady -= ready;
+            OnFightPreparationFail -= fail;
+            onReady();
+        };
+        fail = message =>
+        {
+            OnFightPreparationReady -= ready;
+            OnFightPreparationFail -= fail;
+            onFail(message);
+        };
+        OnFightPreparationReady += ready;
+        OnFightPreparationFail += fail;
+        RequestFight(playerCharacter, foeCharacter, stageIdentifier);
+    }
+
     private IEnumerator StartPreparingFight(int playerCharacter, int foeCharacter, int stageIdentifier, int foeLevel, bool costsEnergy)
     {
         CharacterManager characterManager = Singleton<GameManager>.Instance.CharacterManager;

@@ -61,28 +61,11 @@ public class StoryModeManager : MonoBehaviour
     {
         FightManager fightManager = Singleton<GameManager>.Instance.FightManager;
         fightManager.SetFoeCustomLevel(CurrentCombatNode.EnemyLevel);
-        fightManager.OnFightPreparationReady += FightManager_OnFightPreparationReadied;
-        fightManager.OnFightPreparationFail += FightManager_OnFightPreparationFailed;
         fightManager.RequestFight(PlayerTeam.SelectedMember.CharacterIdentifier, CurrentCombatNode.EnemyIdentifier,
-            CurrentChapter.StageIdentifier);
-    }
-
-    private void FightManager_OnFightPreparationReadied()
-    {
-        UnsubscribeFromFightManager();
-        CombatIndex++;
-        OnFightRequestSuccess();
-    }
-
-    private void FightManager_OnFightPreparationFailed(string message)
-    {
-        UnsubscribeFromFightManager();
-        OnFightRequestFail(message);
-    }
-
-    private void UnsubscribeFromFightManager()
-    {
-        Singleton<GameManager>.Instance.FightManager.OnFightPreparationReady -= FightManager_OnFightPreparationReadied;
-        Singleton<GameManager>.Instance.FightManager.OnFightPreparationFail -= FightManager_OnFightPreparationFailed;
+            CurrentChapter.StageIdentifier, () =>
+            {
+                CombatIndex++;
+                OnFightRequestSuccess();
+            }, message => OnFightRequestFail(message));
     }
 }

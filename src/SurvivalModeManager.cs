@@ -74,11 +74,10 @@ public class SurvivalModeManager : MonoBehaviour
         GameManager gameManager = Singleton<GameManager>.Instance;
         fightingMember = Array.FindIndex(memberHealthRatios, h => h > 0f);
         gameManager.FightManager.SetFoeCustomLevel(Mathf.Min(1 + currentCombat / 2, 5));
-        gameManager.FightManager.OnFightPreparationReady += FightManager_OnFightPreparationReadied;
-        gameManager.FightManager.OnFightPreparationFail += FightManager_OnFightPreparationFailed;
         gameManager.FightManager.RequestFight(memberIdentifiers[fightingMember],
             Random.Range(0, gameManager.CharacterManager.CharacterCount),
-            gameManager.StageManager.StageIdentifiers.RandomItem());
+            gameManager.StageManager.StageIdentifiers.RandomItem(),
+            () => OnFightRequestSuccess(), message => OnFightRequestFail(message));
     }
 
     /// <summary>
@@ -94,23 +93,5 @@ public class SurvivalModeManager : MonoBehaviour
             currentCombat++;
             CurrentExperiencePoints += experiencePerWin;
         }
-    }
-
-    private void FightManager_OnFightPreparationReadied()
-    {
-        UnsubscribeFromFightManager();
-        OnFightRequestSuccess();
-    }
-
-    private void FightManager_OnFightPreparationFailed(string message)
-    {
-        UnsubscribeFromFightManager();
-        OnFightRequestFail(message);
-    }
-
-    private void UnsubscribeFromFightManager()
-    {
-        Singleton<GameManager>.Instance.FightManager.OnFightPreparationReady -= FightManager_OnFightPreparationReadied;
-        Singleton<GameManager>.Instance.FightManager.OnFightPreparationFail -= FightManager_OnFightPreparationFailed;
     }
 }

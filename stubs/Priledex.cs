@@ -112,12 +112,11 @@ namespace PriledexEntity
         public override void Load<T>()
         {
             Debug.Log("GooglePlay: signing in...");
-            bool offline = Offline;
             var runner = new GameObject("GooglePlaySignIn").AddComponent<PriledexRunner>();
             global::UnityEngine.Object.DontDestroyOnLoad(runner.gameObject);
             runner.StartCoroutine(runner.After(2f, () =>
             {
-                if (offline) RaiseLoad(StorageAdapterRequestResult.Fail, "No connection");
+                if (Offline) RaiseLoad(StorageAdapterRequestResult.Fail, "No connection");
                 else ReadFile<T>();
             }));
         }

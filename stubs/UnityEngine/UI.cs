@@ -15,14 +15,15 @@ namespace UnityEngine.Events
         public string methodName;
         public string argument;
 
-        internal void Invoke()
+        // With no argument of its own, a call on an event with a value gets that value.
+        internal void Invoke(object value = null)
         {
             foreach (var c in (target as GameObject ?? ((Component)target).gameObject).GetComponents<MonoBehaviour>())
             {
                 var m = c.GetType().GetMethod(methodName);
                 var p = m?.GetParameters();
                 if (m == null) continue;
-                m.Invoke(c, p.Length == 0 ? null : new[] { Convert.ChangeType(argument, p[0].ParameterType) });
+                m.Invoke(c, p.Length == 0 ? null : new[] { argument == null ? value : Convert.ChangeType(argument, p[0].ParameterType) });
                 return;
             }
         }
@@ -47,7 +48,7 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase<UnityAction<T0>>
     {
-        public void Invoke(T0 arg0) { foreach (var c in calls.ToArray()) c(arg0); persistentCalls.ForEach(p => p.Invoke()); }
+        public void Invoke(T0 arg0) { foreach (var c in calls.ToArray()) c(arg0); persistentCalls.ForEach(p => p.Invoke(arg0)); }
     }
 }
 
