@@ -152,9 +152,10 @@ public class FightManager : MonoBehaviour
 
     private void UFE_OnGamePaused(bool paused)
     {
+        // Closing the pause popup resumes the fight.
         if (paused)
         {
-            Singleton<PopupManager>.Instance.ShowPopup<PauseGamePopup>();
+            Singleton<PopupManager>.Instance.ShowPopup<PauseGamePopup>().OnPopupClose += () => UFE.PauseGame(false);
         }
     }
 

@@ -468,6 +468,7 @@ public class MainMenuSceneManager : MonoBehaviour
             // chapter is left marked as in progress.
             persistentData.currentChapterIdentifier = -1;
             persistentData.currentChapterTraversedNodes = new int[0];
+            PriledexUnit.Storage.Current.Save(persistentData);
 
             var popup = Singleton<PopupManager>.Instance.ShowPopup<YesNoPopup>();
             popup.TitleText = Localization.GetString("Popup.GoToNextChapter.Title");
@@ -520,6 +521,7 @@ public class MainMenuSceneManager : MonoBehaviour
         // Finishing the story raises prestige by one. It also empties all chapter progress and
         // collected rewards, so the next run starts from the first state.
         Singleton<GameManager>.Instance.PersistentData.prestige++;
+        Singleton<GameManager>.Instance.PersistentData.previousChapterIdentifier = -1;
 
         Singleton<GameManager>.Instance.PersistentData.currentChapterIdentifier = -1;
         Singleton<GameManager>.Instance.PersistentData.currentChapterTraversedNodes = new int[0];

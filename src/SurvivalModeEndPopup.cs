@@ -98,6 +98,7 @@ public class SurvivalModeEndPopup : Popup
 	public void RetreatButtonAction()
 	{
 		Close();
+		Singleton<GameManager>.Instance.mainMenuInitialScreen = GameScreen.Main;
 		SceneManager.LoadScene("MainMenu");
 	}
 
@@ -121,14 +122,12 @@ public class SurvivalModeEndPopup : Popup
 	}
 
 	/// <summary>
-	/// Failure takes the same path as success and loads the fight preloader.
+	/// On failure the popup stays open, so the run can go on once a request succeeds.
 	/// </summary>
 	private void OnFightRequestFailed(string message)
 	{
 		Singleton<GameManager>.Instance.SurvivalModeManager.OnFightRequestSuccess -= OnFightRequestSucceded;
 		Singleton<GameManager>.Instance.SurvivalModeManager.OnFightRequestFail -= OnFightRequestFailed;
-		Close();
-		SceneManager.LoadScene("UFEPreloader");
 	}
 
 	/// <summary>
