@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using cakeslice;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 public static class Scenes
@@ -82,12 +83,17 @@ public static class Scenes
                 }
             }
         }
-        GameObject prestige = Child(screenManager.GetComponentInChildren<MainScreen>(true).gameObject, "prestigeDisplay", typeof(ChildEnabler));
+        // The daily reward button is bound to its action, as the scene file binds it.
+        MainScreen mainScreen = screenManager.GetComponentInChildren<MainScreen>(true);
+        GameObject dailyReward = Child(mainScreen.gameObject, "dailyRewardButton", typeof(Button));
+        dailyReward.GetComponent<Button>().onClick.persistentCalls.Add(new PersistentCall { target = mainScreen.gameObject, methodName = "DailyRewardButtonAction" });
+        Set(mainScreen, "dailyRewardButton", dailyReward);
+        GameObject prestige = Child(mainScreen.gameObject, "prestigeDisplay", typeof(ChildEnabler));
         for (int i = 0; i < 5; i++)
         {
             Child(prestige, "Star");
         }
-        Set(screenManager.GetComponentInChildren<MainScreen>(true), "prestigeDisplay", prestige.GetComponent<ChildEnabler>());
+        Set(mainScreen, "prestigeDisplay", prestige.GetComponent<ChildEnabler>());
         GameObject teamPanel = Child(screenManager.GetComponentInChildren<StoryChapterProgressScreen>(true).gameObject, "teamPanel", typeof(TeamPanel));
         var portraits = new List<CharacterPortrait>();
         for (int i = 0; i < 3; i++)

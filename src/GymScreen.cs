@@ -70,6 +70,7 @@ public class GymScreen : BaseScreen
         }
 
         // The countdown starts only once this callback gives a trusted current time.
+        screenShowSeconds = 0f;
         Singleton<GameManager>.Instance.TimeManager.RequestTimeWithCallback((time) =>
         {
             screenShowTimestampValid = true;

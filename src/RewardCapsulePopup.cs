@@ -69,11 +69,17 @@ public class RewardCapsulePopup : Popup
             RewardCapsuleItemPopup popup = PopupManager.Instance.ShowPopup<RewardCapsuleItemPopup>();
             popup.ObtainRewardItem(item);
 
+            // We wait until the popup is nulled (null equals closed by design)
+            while (popup != null)
+            {
+                yield return null;
+            }
+
             // And, if the item is a new character, then we check the condition for the acheivement
             if(item.ItemType == RewardCapsuleItemType.RandomCharacter)
             {
-                // Achievement slot 2 is checked by count right after the item popup opens, before
-                // its prize is granted on accept.
+                // Achievement slot 2 is checked by count once the item popup has closed, after its
+                // prize is granted on accept.
                 if(!GameManager.Instance.PersistentData.achievements[2])
                 {
                     if(GameManager.Instance.PersistentData.unlockedCharacters.Length == GameManager.Instance.CharacterManager.CharacterCount)
@@ -83,12 +89,6 @@ public class RewardCapsulePopup : Popup
 						PriledexUnit.Storage.Current.Save(GameManager.Instance.PersistentData);
 					}
                 }
-            }
-
-            // We wait until the popup is nulled (null equals closed by design)
-            while (popup != null)
-            {
-                yield return null;
             }
         }
 

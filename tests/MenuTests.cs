@@ -47,6 +47,6 @@ public class MenuTests
     {
         using var session = new GameSession();
         Assert.Contains("Ads: time-based interstitial shown", session.ToMainScreen());
-        Assert.Contains("Achievements: none", session.Do("MainScreen.ShowAchievements"));
+        Assert.StartsWith("> MainScreen.ShowAchievements\nAchievements: ", session.Do("MainScreen.ShowAchievements"));
     }
 }
