@@ -212,7 +212,6 @@ namespace UnityEngine
         public static float fixedDeltaTime => 0.02f;
         public static float time => (float)Engine.now;
         public static float realtimeSinceStartup => (float)Engine.now;
-        public static float timeScale { get; set; } = 1f;
     }
 
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
@@ -259,7 +258,6 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue = 0) => Data.TryGetValue(key, out var v) ? v : defaultValue;
         public static void SetInt(string key, int value) { Data[key] = value; Save(); }
         public static bool HasKey(string key) => Data.ContainsKey(key);
-        public static void DeleteAll() { Data.Clear(); Save(); }
         public static void Save() { var d = Data; File.WriteAllText(file, JsonSerializer.Serialize(d)); }
     }
 
@@ -267,7 +265,6 @@ namespace UnityEngine
     {
         public static void Log(object message) => Console.WriteLine(message);
         public static void LogFormat(string format, params object[] args) => Console.WriteLine(format, args);
-        public static void LogWarning(object message) => Console.WriteLine(message);
         public static void LogError(object message) => Console.WriteLine(message);
     }
 
@@ -276,7 +273,6 @@ namespace UnityEngine
         static System.Random r = new();
         public static int Range(int min, int max) => min >= max ? min : r.Next(min, max);
         public static float Range(float min, float max) => min + (float)r.NextDouble() * (max - min);
-        public static float value => (float)r.NextDouble();
         public static void InitState(int seed) => r = new System.Random(seed);
     }
 }

@@ -32,7 +32,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Clone(original, parent);
         public static void Destroy(Object obj, float t = 0f) { if (Alive(obj)) Engine.doomed.Add((obj, Engine.now + t)); }
-        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object target)
         {
             var t = (target as GameObject)?.transform ?? (target as Component)?.transform;
@@ -142,7 +141,6 @@ namespace UnityEngine
             c.Advance();
             return c;
         }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
         public void StopAllCoroutines() => Engine.StopCoroutines(this);
     }
 
@@ -157,7 +155,7 @@ namespace UnityEngine
         internal Transform _parent;
         internal readonly List<Transform> children = new();
         public Vector3 localPosition;
-        public Quaternion localRotation = Quaternion.identity;
+        public Quaternion localRotation;
         public Vector3 localScale = Vector3.one;
 
         internal Transform() { }
@@ -172,7 +170,6 @@ namespace UnityEngine
             get => _parent is null ? localRotation : Quaternion.Euler(_parent.rotation.eulerAngles + localRotation.eulerAngles);
             set => localRotation = _parent is null ? value : Quaternion.Euler(value.eulerAngles - _parent.rotation.eulerAngles);
         }
-        public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 
         public Transform parent { get => _parent; set => SetParent(value); }
         public void SetParent(Transform p, bool worldPositionStays = true)
@@ -198,7 +195,6 @@ namespace UnityEngine
             l.Remove(this);
             l.Insert(Math.Clamp(index, 0, l.Count), this);
         }
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
         public Transform Find(string n)
         {
             var t = this;

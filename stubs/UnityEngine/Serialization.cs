@@ -136,7 +136,6 @@ namespace UnityEngine
 
         public static string ToJson(object obj, bool prettyPrint = false) => Ser.Write(obj)?.ToJsonString(prettyPrint ? pretty : plain) ?? "";
         public static T FromJson<T>(string json) => (T)Ser.Read(JsonNode.Parse(json), typeof(T), null, null, null);
-        public static void FromJsonOverwrite(string json, object objectToOverwrite) => Ser.Fill(objectToOverwrite, JsonNode.Parse(json).AsObject(), null);
     }
 
     public static class Resources
