@@ -257,7 +257,7 @@ public static class Player
                 parts.Add($"[{field.Name}{(off ? " off" : "")}{(value is Toggle toggle ? (toggle.isOn ? ": on" : ": off") : "")}]");
             }
         }
-        Console.WriteLine($"{kind} {shown.GetType().Name}: {string.Join(" | ", parts)}");
+        Console.WriteLine($"{kind} {shown.GetType().Name}" + (parts.Count > 0 ? ": " + string.Join(" | ", parts) : ""));
     }
 
     static string Portrait(CharacterButton button)

@@ -26,7 +26,7 @@ namespace UnityEngine
             var l = new List<FieldInfo>();
             for (var b = t; b != null && b != typeof(object); b = b.BaseType)
                 l.AddRange(b.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .Where(f => !f.IsInitOnly && (f.Attributes & FieldAttributes.NotSerialized) == 0 && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && IsSer(f.FieldType)));
+                    .Where(f => !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && IsSer(f.FieldType)));
             return fields[t] = l.ToArray();
         }
 
