@@ -55,7 +55,6 @@ namespace PriledexEntity
         {
             try
             {
-                Directory.CreateDirectory(Application.persistentDataPath);
                 File.WriteAllText(FilePath, JsonUtility.ToJson(data));
                 PriledexUnit.Storage.RaiseSave(this, StorageAdapterRequestResult.Success, data);
             }
