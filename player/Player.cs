@@ -89,16 +89,21 @@ public static class Player
                 throw new Exception($"No {typeName} is open" + (index > 0 ? $" at {index}." : "."));
             }
             instance = open[index];
-            if (!IsUsable(open[index]))
+            // An open popup blocks input beneath it: only the topmost takes taps.
+            Component topmost = Open(typeof(Popup)).LastOrDefault();
+            if (!IsUsable(open[index]) || topmost != null && open[index].GetComponentInParent<Popup>() != topmost)
             {
                 throw new Exception(target + " cannot be used now.");
             }
         }
+        // A field clicks the Button that it holds, or that the object it holds carries.
+        object control = instance == null ? null : Scenes.Get(instance, memberName);
+        control = (control as GameObject)?.GetComponent<Button>() ?? control;
         if (method != null)
         {
             // A method that the data binds to buttons can be called only through one of them that is on.
             Button[] bound = (instance as Component)?.GetComponentsInChildren<Button>(true)
-                .Where(b => b.onClick.persistentCalls.Any(p => p.methodName == memberName)).ToArray();
+                .Where(b => b.onClick.persistentCalls.Any(p => p.methodName == memberName && (p.argument == null || p.argument == string.Join(" ", args)))).ToArray();
             if (bound?.Length > 0 && !bound.Any(IsUsable))
             {
                 throw new Exception(memberName + " cannot be used now.");
@@ -109,7 +114,7 @@ public static class Player
         {
             property.SetValue(instance, Convert(args[0], property.PropertyType));
         }
-        else if (Scenes.Get(instance, memberName) is Button button)
+        else if (control is Button button)
         {
             if (!IsUsable(button))
             {
@@ -117,7 +122,7 @@ public static class Player
             }
             button.onClick.Invoke();
         }
-        else if (Scenes.Get(instance, memberName) is Toggle toggle && IsUsable(toggle))
+        else if (control is Toggle toggle && IsUsable(toggle))
         {
             toggle.isOn = !toggle.isOn;
         }

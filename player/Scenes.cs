@@ -83,11 +83,11 @@ public static class Scenes
                 }
             }
         }
-        // The daily reward button is bound to its action, as the scene file binds it.
+        // The buttons that the game turns off or hides are bound to their actions, as the scene file binds them.
         MainScreen mainScreen = screenManager.GetComponentInChildren<MainScreen>(true);
-        GameObject dailyReward = Child(mainScreen.gameObject, "dailyRewardButton", typeof(Button));
-        dailyReward.GetComponent<Button>().onClick.persistentCalls.Add(new PersistentCall { target = mainScreen.gameObject, methodName = "DailyRewardButtonAction" });
-        Set(mainScreen, "dailyRewardButton", dailyReward);
+        Bind(mainScreen, "dailyRewardButton", "DailyRewardButtonAction");
+        Bind(screenManager.GetComponentInChildren<CollectionScreen>(true), "unlockButton", "UnlockButtonAction");
+        Bind(screenManager.GetComponentInChildren<GymScreen>(true), "fastForwardButton", "GymMenuItemClick", "2");
         GameObject prestige = Child(mainScreen.gameObject, "prestigeDisplay", typeof(ChildEnabler));
         for (int i = 0; i < 5; i++)
         {
@@ -150,6 +150,13 @@ public static class Scenes
         return child;
     }
 
+    static void Bind(Component screen, string field, string method, string argument = null)
+    {
+        GameObject button = Child(screen.gameObject, field, typeof(Button));
+        button.GetComponent<Button>().onClick.persistentCalls.Add(new PersistentCall { target = screen.gameObject, methodName = method, argument = argument });
+        Set(screen, field, button);
+    }
+
     /// <summary>
     /// Sets a serialized field, as the scene file would, when the component has it.
     /// </summary>
@@ -160,7 +167,7 @@ public static class Scenes
             FieldInfo info = type.GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
             if (info != null)
             {
-                info.SetValue(target, value);
+                info.SetValue(target, value is GameObject holder && !info.FieldType.IsInstanceOfType(holder) ? holder.GetComponent(info.FieldType) : value);
                 return;
             }
         }

@@ -111,6 +111,11 @@ public class FightManager : MonoBehaviour
         GameCharacter foe = characterManager.GetCharacter(foeCharacter);
         FoeEffectiveLevel = foeLevel > 0 ? foeLevel : foe.Level;
         UFE.config.player1Character = CreateCharacterInfo(PlayerGameCharacter);
+        // A story or survival member starts the fight with the health it has left.
+        GameManager gameManager = Singleton<GameManager>.Instance;
+        UFE.config.player1Character.currentLifePoints = UFE.config.player1Character.lifePoints
+            * (gameManager.gameMode == PlayMode.Story ? gameManager.StoryModeManager.PlayerTeam.SelectedMember.HealthRatio
+            : gameManager.gameMode == PlayMode.Survival ? gameManager.SurvivalModeManager.FightingMemberHealthRatio : 1f);
         UFE.config.player2Character = CreateCharacterInfo(foe);
         UFE.config.selectedStage = new StageOptions
         {

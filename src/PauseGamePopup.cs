@@ -26,6 +26,7 @@ public class PauseGamePopup : Popup {
                 // is full; for example 50 / 100 gives 0.
                 float playerLifeRatio = UFE.GetPlayer1().currentLifePoints / UFE.GetPlayer1().lifePoints;
                 GameManager.Instance.StoryModeManager.PlayerTeam.SelectedMember.HealthRatio = playerLifeRatio;
+                GameManager.Instance.PersistentData.currentChapterTeam = GameManager.Instance.StoryModeManager.PlayerTeam.ConvertToPersistentData();
 
                 GameManager.Instance.mainMenuInitialScreen = GameScreen.StoryProgress;
                 SceneManager.LoadScene("MainMenu");             

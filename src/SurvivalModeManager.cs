@@ -33,6 +33,11 @@ public class SurvivalModeManager : MonoBehaviour
 
     public bool LastBattleWasVictory { get; private set; }
 
+    public float FightingMemberHealthRatio
+    {
+        get { return memberHealthRatios[fightingMember]; }
+    }
+
     public bool IsTeamAbleToContinue
     {
         get { return memberHealthRatios.Any(h => h > 0f); }

@@ -152,19 +152,22 @@ namespace PriledexEntity
         public AchievementsAdapter Current { get; } = new AchievementsAdapter();
     }
 
+    // Keeps what it has recorded across starts, one identifier a line, in a file beside the save.
     public class AchievementsAdapter
     {
-        readonly List<string> unlocked = new List<string>();
+        static string FilePath => Path.Combine(Application.persistentDataPath, "achievements.txt");
+
+        static List<string> Unlocked => File.Exists(FilePath) ? new List<string>(File.ReadAllLines(FilePath)) : new List<string>();
 
         public bool HasOwnGUI => true;
 
         public void UnlockAchievement(string id)
         {
             Debug.Log($"Achievements: unlocked {id}");
-            if (!unlocked.Contains(id)) unlocked.Add(id);
+            if (!Unlocked.Contains(id)) File.AppendAllLines(FilePath, new[] { id });
         }
 
         public void ShowOwnGUI() =>
-            Debug.Log("Achievements: " + (unlocked.Count == 0 ? "none" : string.Join(", ", unlocked)));
+            Debug.Log("Achievements: " + (Unlocked.Count == 0 ? "none" : string.Join(", ", Unlocked)));
     }
 }

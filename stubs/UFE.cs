@@ -17,6 +17,8 @@ public class UFE : MonoBehaviour
     static UFE fight;
     static bool over, paused;
     static readonly int[] nextMove = new int[2];
+    static CharacterInfo started;
+    static float startingLife;
 
     public static ControlsScript GetPlayer1() => new ControlsScript { myInfo = config.player1Character };
     public static ControlsScript GetPlayer2() => new ControlsScript { myInfo = config.player2Character };
@@ -30,7 +32,9 @@ public class UFE : MonoBehaviour
         over = paused = false;
         nextMove[0] = nextMove[1] = 0;
         CharacterInfo p1 = config.player1Character, p2 = config.player2Character;
-        p1.currentLifePoints = p1.lifePoints;
+        // Player 1 begins with the life the game gave it, again on a retry; player 2 at full life.
+        if (ReferenceEquals(p1, started)) p1.currentLifePoints = startingLife;
+        else (started, startingLife) = (p1, p1.currentLifePoints);
         p2.currentLifePoints = p2.lifePoints;
         Debug.Log($"UFE: fight begins on {config.selectedStage?.stageName}");
         PrintPlayer(1, p1);
@@ -45,7 +49,7 @@ public class UFE : MonoBehaviour
 
     static void PrintPlayer(int number, CharacterInfo info)
     {
-        Debug.Log($"UFE: player {number} {info.characterName}, life {info.lifePoints}");
+        Debug.Log($"UFE: player {number} {info.characterName}, life {info.currentLifePoints}/{info.lifePoints}");
         foreach (MoveInfo move in info.moves)
         {
             MoveInfo[] links = move.frameLinks.Length > 0 ? move.frameLinks[0].linkableMoves : new MoveInfo[0];

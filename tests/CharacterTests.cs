@@ -21,9 +21,12 @@ public class CharacterTests
     {
         using var session = new GameSession();
         session.ToMainScreen();
+        session.Game.PersistentData.gems = 1000;
+        session.Do("MainScreen.CollectionButtonAction", "CharacterButton[0].CharacterButtonAction");
+        Assert.Contains("UnlockButtonAction cannot be used now", session.Do("CollectionScreen.UnlockButtonAction"));
         session.Game.PersistentData.gems = 999;
-        session.Do("MainScreen.CollectionButtonAction", "CharacterButton[3].CharacterButtonAction");
-        Assert.Contains("caption: Unlock Night Wolf for 1000 gems? | characterButton Portraits/NightWolf | [acceptButton off]", session.Do("CollectionScreen.UnlockButtonAction"));
+        session.Do("CharacterButton[3].CharacterButtonAction");
+        Assert.Contains("caption: Unlock Night Wolf for 1000 gems? | characterButton Portraits/NightWolf | [acceptButton off]", session.Do("CollectionScreen.unlockButton"));
         session.Do("CharacterUnlockPopup.closeButton");
         session.Game.PersistentData.gems = 1000;
         session.Do("CollectionScreen.UnlockButtonAction");
@@ -54,6 +57,8 @@ public class CharacterTests
         Assert.Contains("Game saved", session.Do("LevelUpPopup.acceptButton"));
         Assert.Equal(new[] { 2, 5, 5 }, session.Save.unlockedCharacters.Select(c => c.level));
         Assert.True(session.Save.achievements[1]);
+        session.Restart();
+        Assert.Contains("Achievements: ACHIEVEMENT_ID_LEVEL5\n", session.Do("SplashScreen.TapButtonAction", "MainScreen.ShowAchievements"));
     }
 
     [Fact]

@@ -52,7 +52,7 @@ public class GymTests
         Assert.DoesNotContain("popup TrainingSkipPopup", session.Do("TrainingSkipPopup.SkipPartialButtonAction"));
         Assert.InRange(session.Game.PersistentData.RemainingTrainingTime(DateTime.UtcNow).TotalMinutes, 113.5, 114);
         session.Game.PersistentData.gems = 500;
-        session.Do("GymScreen.GymMenuItemClick 2");
+        session.Do("GymScreen.fastForwardButton");
         string full = session.Do("TrainingSkipPopup.skipFullButton", "wait 5");
         Assert.Contains("Red Fox finished training", full);
         Assert.Equal(0, session.Save.gems);
@@ -63,7 +63,7 @@ public class GymTests
     {
         using var session = new GameSession();
         session.ToMainScreen();
-        Assert.DoesNotContain("popup TrainingSkipPopup", session.Do("MainScreen.TrainingModeButtonAction", "GymScreen.GymMenuItemClick 2", "GymScreen.GymMenuItemClick 0"));
+        Assert.Contains("GymMenuItemClick cannot be used now", session.Do("MainScreen.TrainingModeButtonAction", "GymScreen.GymMenuItemClick 2", "GymScreen.GymMenuItemClick 0"));
         Assert.Contains("popup MessageBoxPopup: title: There is no character selected.", session.Do("CharacterPickScreen.ContinueButtonAction"));
         Assert.Contains("UFE: fight begins on Infinity Arena\nUFE: player 1 Storm Hawk", session.Do("MessageBoxPopup.acceptButton", "CharacterButton[2].CharacterButtonAction", "CharacterPickScreen.ContinueButtonAction"));
         Assert.Equal(5, session.Game.PersistentData.currentEnergy);

@@ -37,10 +37,13 @@ public class ShopTests
         string claim = session.Do("MainScreen.DailyRewardButtonAction");
         Assert.DoesNotContain("[dailyRewardButton]", claim);
         Assert.Contains("popup DailyRewardPopup", claim);
+        string beneath = session.Do("MainScreen.VersusModeButtonAction", "UpperBarDecoration.ShopButtonAction");
+        Assert.Contains("MainScreen.VersusModeButtonAction cannot be used now", beneath);
+        Assert.Contains("UpperBarDecoration.ShopButtonAction cannot be used now", beneath);
         for (int capsule = 0; capsule < 3; capsule++)
         {
             Assert.Contains("popup RewardCapsulePopup: [capsulePrefab] | [acceptButton] | [closeButton]\nlights off", session.Do($"DailyRewardPopup.CapsuleButtonAction {capsule}"));
-            session.Do("wait 2");
+            Assert.Contains("cannot be used now", session.Do($"DailyRewardPopup.CapsuleButtonAction {capsule}", "wait 1"));
             for (int item = 0; item < 2; item++)
             {
                 int worth = Worth(session.Save);

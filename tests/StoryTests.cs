@@ -55,20 +55,23 @@ public class StoryTests
     }
 
     [Fact]
-    public void StoryFightAgainstTheNodeKeepsHealthTraversesAndRewards()
+    public void StoryFightStartsWithTheMembersHealthKeepsItTraversesAndRewards()
     {
-        using var session = InChapter(1, Full);
+        using var session = InChapter(1, new[] { 1, 0.7f, 1 });
         Assert.DoesNotContain("scene UFEPreloader", session.Do("StoryChapterProgressScreen.BattleButtonAction"));
-        string fight = Fight(session, 0, 1, "UFE.Attack 2 300", "UFE.Attack 1 1000");
-        Assert.Matches("on Rooftop\nUFE: player 1 Iron Bear(.|\n)*player 2 Night Wolf", fight);
+        string fight = Fight(session, 0, 1, "UFE.Attack 2 500", "UFE.Attack 1 1000");
+        Assert.Matches("on Rooftop\nUFE: player 1 Iron Bear, life 700/1000(.|\n)*player 2 Night Wolf, life 1000/1000", fight);
         Assert.Equal(2, session.Game.FightManager.FoeEffectiveLevel);
         Assert.Contains("titleText: You win! | experienceText: +30 experience | statsText_Left: Hits / You: 1 / Foe: 1", fight);
         string back = session.Do("StoryModeEndPopup.ContinueButtonAction");
-        Assert.Matches("IronBear 70 %.*node 1 vs Portraits/NightWolf traversed(.|\n)*RewardObtainedPopup: gemText: 20", back);
+        Assert.Matches("IronBear 20 %.*node 1 vs Portraits/NightWolf traversed(.|\n)*RewardObtainedPopup: gemText: 20", back);
         Assert.Contains("energyText: 4 | gemsText: 20", session.Do(Accept));
         session.Do(Return);
-        Assert.Matches("IronBear 70 %.*node 1 vs Portraits/NightWolf traversed", session.Do(Story(1)));
+        Assert.Matches("IronBear 20 %.*node 1 vs Portraits/NightWolf traversed", session.Do(Story(1)));
         Assert.Equal(30, session.Save.unlockedCharacters.First(c => c.identifier == 0).experience);
+        Assert.Equal(0.2f, session.Save.currentChapterTeam.memberHealthRatios[1], 3);
+        session.Do("TeamPanel.HealButtonAction 1", "HealPopup.acceptButton");
+        Assert.Contains("player 1 Iron Bear, life 1000/1000", Fight(session, 1, 1));
     }
 
     [Fact]
@@ -78,7 +81,8 @@ public class StoryTests
         Fight(session, 0, 0, "UFE.Attack 2 300", "UFE.PauseGame true");
         Assert.Contains("title: Leave the battle?", session.Do("PauseGamePopup.ReturnToMainMenu"));
         Assert.Contains("portrait Portraits/RedFox 70 %", session.Do("YesNoPopup.CancelButtonAction"));
-        session.Do(Return);
+        session.Restart();
+        session.Do("SplashScreen.TapButtonAction");
         Assert.Contains("portrait Portraits/RedFox 70 %", session.Do(Story(0)));
     }
 
@@ -133,7 +137,7 @@ public class StoryTests
     {
         using var session = InChapter(5, Full, 1);
         Win(session, 2, Accept, "wait 1");
-        Assert.Contains("screen StoryVictoryScreen", session.Do(Accept, "wait 1"));
+        Assert.Contains("screen StoryVictoryScreen", session.Do(Accept, "wait 1", "LevelUpPopup.acceptButton"));
         Assert.Contains("prestigeDisplay 1", session.Do("StoryVictoryScreen.ContinueButtonAction"));
         Assert.Empty(session.Save.chapterProgresses);
         Assert.Contains("label: Chapter 1 | label: Chapter 2 (locked)", session.Do("MainScreen.StoryModeButtonAction"));

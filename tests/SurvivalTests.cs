@@ -32,7 +32,7 @@ public class SurvivalTests
         string won = session.Do("UFE.Attack 2 300", "UFE.Attack 1 1000");
         Assert.Contains("titleText: You win! | subtitleText: Combats won: 1 / Experience: 20", won);
         Assert.Contains("portrait Portraits/RedFox 70 % | portrait Portraits/IronBear 100 % | portrait Portraits/StormHawk 100 % | [winGroup] | [continueButton]", won);
-        Assert.Contains("UFE: player 1 Red Fox", session.Do("SurvivalModeEndPopup.ContinueButtonAction"));
+        Assert.Matches("player 1 Red Fox, life 800/1000(.|\n)*player 2 .*, life 1000/1000", session.Do("SurvivalModeEndPopup.continueButton"));
         Assert.Equal(0.8f, session.Game.SurvivalModeManager.GetCharacterStatus(0).Item2, 3);
         string lost = session.Do("UFE.Attack 2 1000");
         Assert.Contains("titleText: You lose! | subtitleText: Combats won: 1 / Experience: 20", lost);
@@ -57,6 +57,7 @@ public class SurvivalTests
             end += session.Do("SurvivalModeEndPopup.ContinueButtonAction", "UFE.Attack 2 1000");
         Assert.Contains("titleText: Game over | subtitleText: Combats won: 8 / Experience: 40 |", end);
         Assert.DoesNotContain("Achievements: unlocked", end);
+        Assert.Contains("ContinueButtonAction cannot be used now", session.Do("SurvivalModeEndPopup.ContinueButtonAction"));
         session.Do("SurvivalModeEndPopup.RetreatButtonAction");
         Assert.All(session.Save.unlockedCharacters, c => Assert.Equal(40, c.experience));
     }

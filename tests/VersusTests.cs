@@ -16,7 +16,7 @@ public class VersusTests
         session.Restart(data => data.unlockedCharacters[0].level = 3);
         session.Do("SplashScreen.TapButtonAction");
         string fight = Arcade(session);
-        Assert.Contains("== scene UFEPreloader ==\nUFE: fight begins on Rooftop\nUFE: player 1 Red Fox, life 1000\nUFE:   move Jab (GameCharacterMove)", fight);
+        Assert.Contains("== scene UFEPreloader ==\nUFE: fight begins on Rooftop\nUFE: player 1 Red Fox, life 1000/1000\nUFE:   move Jab (GameCharacterMove)", fight);
         Assert.Contains("move Fox Spin (GameCharacterMove) links to: Fox Tail; after: Fox Claw", fight);
         Assert.Contains("move Nine Tails (GameCharacterMove)", fight);
         Assert.InRange(session.Game.FightManager.FoeEffectiveLevel, 3, 4);
@@ -50,7 +50,7 @@ public class VersusTests
         session.Do("UFE.Attack 2 300");
         string lost = session.Do("UFE.Attack 2 700");
         Assert.Contains("popup VersusModeEndPopup: titleText: You lose! | experienceText: No experience", lost);
-        Assert.Contains("UFE: fight begins on Rooftop", session.Do("VersusModeEndPopup.RetryButtonAction"));
+        Assert.Contains("UFE: fight begins on Rooftop\nUFE: player 1 Red Fox, life 1000/1000", session.Do("VersusModeEndPopup.RetryButtonAction"));
         string won = session.Do("UFE.Attack 1 600", "UFE.Attack 1 400");
         int experience = Experience(session.Game.FightManager.FoeEffectiveLevel);
         Assert.Contains($"titleText: You win! | experienceText: +{experience} experience", won);
@@ -64,6 +64,11 @@ public class VersusTests
         Arcade(session);
         session.Do("UFE.Attack 1 1000");
         Assert.DoesNotContain("MessageBoxPopup", session.Do("VersusModeEndPopup.MainMenuButtonAction"));
+        Arcade(session);
+        session.Game.gameMode = PlayMode.Online;
+        Assert.DoesNotContain("[repeatButton]", session.Do("UFE.Attack 1 1000"));
+        Assert.Contains("RetryButtonAction cannot be used now", session.Do("VersusModeEndPopup.RetryButtonAction"));
+        Assert.Contains("CharacterButtonAction cannot be used now", session.Do("VersusModeEndPopup.CharacterButtonAction"));
     }
 
     [Fact]
@@ -89,7 +94,6 @@ public class VersusTests
         session.Restart(data => data.currentEnergy = 0);
         session.Do("SplashScreen.TapButtonAction");
         Assert.Contains("popup InsufficientEnergyPopup", Arcade(session));
-        Assert.Contains("screen CharacterPickScreen", session.Do("StagePickScreen.BackButtonAction"));
         string video = session.Do("InsufficientEnergyPopup.VideoButtonAction");
         Assert.Contains("Ads: rewarded video watched (energyFromPopup)", video);
         Assert.DoesNotContain("popup InsufficientEnergyPopup", video);
