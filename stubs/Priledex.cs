@@ -167,7 +167,10 @@ namespace PriledexEntity
             if (!Unlocked.Contains(id)) File.AppendAllLines(FilePath, new[] { id });
         }
 
-        public void ShowOwnGUI() =>
-            Debug.Log("Achievements: " + (Unlocked.Count == 0 ? "none" : string.Join(", ", Unlocked)));
+        public void ShowOwnGUI()
+        {
+            List<string> unlocked = Unlocked;
+            Debug.Log("Achievements: " + (unlocked.Count == 0 ? "none" : string.Join(", ", unlocked)));
+        }
     }
 }
