@@ -58,17 +58,19 @@ public class VersusTests
         Assert.Contains("popup MessageBoxPopup: title: Experience", won);
         Assert.Equal(experience, session.Save.unlockedCharacters[0].experience);
         session.Do("MessageBoxPopup.acceptButton");
+        // A loss gives no experience, so no level-up popup opens over the menu later.
+        Arcade(session);
+        session.Game.gameMode = PlayMode.Online;
+        Assert.DoesNotContain("[repeatButton]", session.Do("UFE.Attack 2 1000"));
+        Assert.Contains("RetryButtonAction cannot be used now", session.Do("VersusModeEndPopup.RetryButtonAction"));
+        Assert.Contains("CharacterButtonAction cannot be used now", session.Do("VersusModeEndPopup.CharacterButtonAction"));
+        session.Do("VersusModeEndPopup.MainMenuButtonAction");
         Arcade(session);
         session.Do("UFE.Attack 1 1000");
         Assert.Contains("screen CharacterPickScreen", session.Do("VersusModeEndPopup.CharacterButtonAction"));
         Arcade(session);
         session.Do("UFE.Attack 1 1000");
         Assert.DoesNotContain("MessageBoxPopup", session.Do("VersusModeEndPopup.MainMenuButtonAction"));
-        Arcade(session);
-        session.Game.gameMode = PlayMode.Online;
-        Assert.DoesNotContain("[repeatButton]", session.Do("UFE.Attack 1 1000"));
-        Assert.Contains("RetryButtonAction cannot be used now", session.Do("VersusModeEndPopup.RetryButtonAction"));
-        Assert.Contains("CharacterButtonAction cannot be used now", session.Do("VersusModeEndPopup.CharacterButtonAction"));
     }
 
     [Fact]
