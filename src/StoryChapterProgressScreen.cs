@@ -100,8 +100,6 @@ public class StoryChapterProgressScreen : BaseScreen
         }
 
         BuildChapterMap(chapter);
-        // The team is stored as it stands, health kept from a fight that was left included.
-        persistentData.currentChapterTeam = StoryModeManager.PlayerTeam.ConvertToPersistentData();
         teamPanel.ShowTeam(StoryModeManager.PlayerTeam);
         if (gameObject.activeInHierarchy && (pendingRewards.Count > 0 || chapterEnded))
         {
