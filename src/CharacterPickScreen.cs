@@ -120,6 +120,8 @@ public class CharacterPickScreen : BaseScreen
         selectedCharacterDisplay.LinkedCharacter = character;
         selectedCharacterDisplay.CharacterSprite = character.Portrait;
         selectedCharacterDisplay.SetLevel(character.Level);
+        // Continue waits again until this character's model is placed.
+        retrievedCharacter = null;
         int characterId = character.Identifier;
         // Either path ends in OnFullCharacterRetrieved: directly when cached, or later through the
         // download event subscribed in Awake.
@@ -135,8 +137,8 @@ public class CharacterPickScreen : BaseScreen
 
     private void OnFullCharacterRetrieved(int characterId)
     {
-        // Stale downloads finishing after hide or Continue are ignored here.
-        if (!showLoadedCharacter)
+        // Stale downloads finishing after hide, Continue or another selection are ignored here.
+        if (!showLoadedCharacter || characterId != selectedCharacterDisplay.LinkedCharacter?.Identifier)
         {
             return;
         }

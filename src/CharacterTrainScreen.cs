@@ -105,14 +105,13 @@ public class CharacterTrainScreen : BaseScreen
 
     private void OnFullCharacterRetrieved(int characterId)
     {
-        // Downloads that complete while the screen is hidden are ignored.
-        if (!Shown)
+        // Downloads that complete while the screen is hidden, or for another character, are ignored.
+        if (!Shown || characterId != selectedCharacterDisplay.LinkedCharacter?.Identifier)
         {
             return;
         }
-        // The holder is the object tagged "Respawn"; if no such object exists, reading transform
-        // throws before the null check.
-        characterHolder = GameObject.FindGameObjectWithTag("Respawn").transform;
+        // The holder is the object tagged "Respawn"; if no such object exists nothing is shown.
+        characterHolder = GameObject.FindGameObjectWithTag("Respawn")?.transform;
         if (characterHolder != null)
         {
             // Removes the previous model so only the current selection is displayed.
@@ -151,9 +150,12 @@ public class CharacterTrainScreen : BaseScreen
         {
             characterHolder.DestroyChildren();
         }
-        // LinkedCharacter is null until a button is pressed after OnShow, so this requires a prior
-        // selection.
-        OnTrainButtonPress(selectedCharacterDisplay.LinkedCharacter.Identifier);
+        // LinkedCharacter is null until a button is pressed after OnShow; without a selection
+        // nothing is reported.
+        if (selectedCharacterDisplay.LinkedCharacter != null)
+        {
+            OnTrainButtonPress(selectedCharacterDisplay.LinkedCharacter.Identifier);
+        }
     }
 
 }

@@ -61,6 +61,7 @@ public class CollectionScreen : BaseScreen
     {
         base.OnShow();
         selectedCharacterIdentifier = -1;
+        character = null;
         unlockButton.interactable = false;
         selectedCharacterNameText.text = Localization.GetString("MainMenu.Label.PickACharacter");
         descriptionInfoText.text = string.Empty;
@@ -155,13 +156,13 @@ public class CollectionScreen : BaseScreen
 
     private void OnFullCharacterRetrieved(int characterId)
     {
-        // Late downloads for a hidden screen do not spawn a model.
-        if (!Shown)
+        // Late downloads for a hidden screen or another character do not spawn a model.
+        if (!Shown || characterId != selectedCharacterIdentifier)
         {
             return;
         }
-        // If no object is tagged "Respawn", reading transform throws before the null check runs.
-        characterHolder = GameObject.FindGameObjectWithTag("Respawn").transform;
+        // If no object is tagged "Respawn", nothing is shown.
+        characterHolder = GameObject.FindGameObjectWithTag("Respawn")?.transform;
         if (characterHolder != null)
         {
             characterHolder.DestroyChildren();

@@ -16,7 +16,11 @@ public class GameCharacterRegularMoveSet : ScriptableObject
 
             foreach (MoveInfo moveInfo in moveSequence)
             {
-                localMoves.Add(Instantiate(moveInfo));
+                // Empty slots are skipped.
+                if (moveInfo != null)
+                {
+                    localMoves.Add(Instantiate(moveInfo));
+                }
             }
 
             for (int i = 0; i < localMoves.Count; i++)

@@ -30,7 +30,7 @@ public class GymScreen : BaseScreen
 
     public void Update()
     {
-        // Seconds accumulate from the moment of the request, so the clock advances locally without
+        // Seconds accumulate from the moment of the answer, so the clock advances locally without
         // asking for the time every frame.
         screenShowSeconds += Time.deltaTime;
         if (screenShowTimestampValid)
@@ -70,9 +70,9 @@ public class GymScreen : BaseScreen
         }
 
         // The countdown starts only once this callback gives a trusted current time.
-        screenShowSeconds = 0f;
         Singleton<GameManager>.Instance.TimeManager.RequestTimeWithCallback((time) =>
         {
+            screenShowSeconds = 0f;
             screenShowTimestampValid = true;
             screenShowTimestamp = time.AsDateTime;
         });

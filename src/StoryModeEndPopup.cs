@@ -35,10 +35,11 @@ public class StoryModeEndPopup : Popup
 		Singleton<GameManager>.Instance.PersistentData.AddExperiencePoints(Singleton<GameManager>.Instance.FightManager.PlayerGameCharacter.Identifier, (!flag) ? 0 : Singleton<GameManager>.Instance.StoryModeManager.PerCombatExperience);
 		if (flag)
 		{
-			// On a win each living team member gets the per-combat experience; dead members get 0.
+			// On a win each other living team member gets the per-combat experience; the fighter got
+			// it above and dead members get 0.
 			foreach (GameTeamMember item in Singleton<GameManager>.Instance.StoryModeManager.PlayerTeam)
 			{
-				int xp = (!item.IsDead) ? Singleton<GameManager>.Instance.StoryModeManager.PerCombatExperience : 0;
+				int xp = (!item.IsDead && item.CharacterIdentifier != Singleton<GameManager>.Instance.FightManager.PlayerGameCharacter.Identifier) ? Singleton<GameManager>.Instance.StoryModeManager.PerCombatExperience : 0;
 				Singleton<GameManager>.Instance.PersistentData.AddExperiencePoints(item.CharacterIdentifier, xp);
 			}
 		}

@@ -1,5 +1,7 @@
 using System;
+using System.Linq;
 using Extensions.System;
+using Object = UnityEngine.Object;
 using Xunit;
 
 public class GymTests
@@ -21,6 +23,7 @@ public class GymTests
         session.ToMainScreen();
         session.Do("MainScreen.TrainingModeButtonAction", "wait 10");
         Assert.Contains("[1] Iron Bear Lv 1, [2] Storm Hawk Lv 1\n", session.Do("GymScreen.GymMenuItemClick 1"));
+        Assert.StartsWith("> CharacterTrainScreen.TrainButtonAction\nscreen CharacterTrainScreen: selectedCharacterNameText: Pick a character", session.Do("CharacterTrainScreen.TrainButtonAction"));
         Assert.Contains("model IronBear(Clone)", session.Do("CharacterButton[1].CharacterButtonAction"));
         long before = DateTime.UtcNow.ToUnixMillisecs();
         string gym = session.Do("CharacterTrainScreen.TrainButtonAction");
@@ -65,7 +68,12 @@ public class GymTests
         session.ToMainScreen();
         Assert.Contains("GymMenuItemClick cannot be used now", session.Do("MainScreen.TrainingModeButtonAction", "GymScreen.GymMenuItemClick 2", "GymScreen.GymMenuItemClick 0"));
         Assert.Contains("popup MessageBoxPopup: title: There is no character selected.", session.Do("CharacterPickScreen.ContinueButtonAction"));
-        Assert.Contains("UFE: fight begins on Infinity Arena\nUFE: player 1 Storm Hawk", session.Do("MessageBoxPopup.acceptButton", "CharacterButton[2].CharacterButtonAction", "CharacterPickScreen.ContinueButtonAction"));
+        session.Do("MessageBoxPopup.acceptButton", "CharacterButton[0].CharacterButtonAction");
+        // Continue waits for a second pick that is still loading.
+        Object.FindObjectsOfType<CharacterButton>().First(b => b.IsResponsive && b.LinkedCharacter?.Identifier == 2).CharacterButtonAction();
+        Object.FindObjectOfType<CharacterPickScreen>().ContinueButtonAction();
+        Assert.Contains("popup MessageBoxPopup: title: There is no character selected.", session.Do("wait 1"));
+        Assert.Contains("UFE: fight begins on Infinity Arena\nUFE: player 1 Storm Hawk", session.Do("MessageBoxPopup.acceptButton", "CharacterPickScreen.ContinueButtonAction"));
         Assert.Equal(5, session.Game.PersistentData.currentEnergy);
     }
 }

@@ -68,7 +68,7 @@ public class StoryTests
         Assert.Contains("energyText: 4 | gemsText: 20", session.Do(Accept));
         session.Do(Return);
         Assert.Matches("IronBear 20 %.*node 1 vs Portraits/NightWolf traversed", session.Do(Story(1)));
-        Assert.Equal(30, session.Save.unlockedCharacters.First(c => c.identifier == 0).experience);
+        Assert.Equal(new[] { 30, 30 }, session.Save.unlockedCharacters.Take(2).Select(c => c.experience));
         Assert.Equal(0.2f, session.Save.currentChapterTeam.memberHealthRatios[1], 3);
         session.Do("TeamPanel.HealButtonAction 1", "HealPopup.acceptButton");
         Assert.Contains("player 1 Iron Bear, life 1000/1000", Fight(session, 1, 1));
