@@ -66,7 +66,7 @@ public class BaseScreen : MonoBehaviour
 		// Stops a pending auto-disable, so a screen shown again within 2 seconds is not switched
 		// off.
 		StopAllCoroutines();
-		base.gameObject.SetActive(value: true);
+		gameObject.SetActive(true);
 		Shown = true;
 		OnShow();
 	}
@@ -87,6 +87,6 @@ public class BaseScreen : MonoBehaviour
 			time += Time.deltaTime;
 			yield return null;
 		}
-		base.gameObject.SetActive(value: false);
+		gameObject.SetActive(false);
 	}
 }

@@ -57,11 +57,11 @@ public class SettingsPopup : Popup
 	{
 		if (Application.internetReachability == NetworkReachability.NotReachable)
 		{
-			buttonConnect.gameObject.SetActive(value: false);
+			buttonConnect.gameObject.SetActive(false);
 		}
 		else
 		{
-			buttonConnect.gameObject.SetActive(value: true);
+			buttonConnect.gameObject.SetActive(true);
 		}
 		SetConnectButton();
 	}
@@ -199,9 +199,5 @@ public class SettingsPopup : Popup
 			break;
 		}
 		SetConnectButton();
-	}
-
-	public SettingsPopup()
-	{
 	}
 }

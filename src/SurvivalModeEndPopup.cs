@@ -71,7 +71,7 @@ public class SurvivalModeEndPopup : Popup
 				// shows crossed out.
 				characterPortraits[i].CrossedOut = characterStatus.Item2 < 1E-05f;
 			}
-			continueButton.SetActive(value: true);
+			continueButton.SetActive(true);
 		}
 		else
 		{
@@ -85,7 +85,7 @@ public class SurvivalModeEndPopup : Popup
 				Tuple<int, float> characterStatus2 = survivalModeManager.GetCharacterStatus(j);
 				Singleton<GameManager>.Instance.PersistentData.AddExperiencePoints(characterStatus2.Item1, survivalModeManager.CurrentExperiencePoints);
 			}
-			continueButton.SetActive(value: false);
+			continueButton.SetActive(false);
 		}
 		ControlFreak2.CF2Input.activeRig.ShowOrHideTouchControls(false, true);
 		// Players without a real purchase see a skippable ad after each odd combat.

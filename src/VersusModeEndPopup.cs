@@ -86,8 +86,8 @@ public class VersusModeEndPopup : Popup
 		// Online fights hide the repeat and character buttons.
 		if (Singleton<GameManager>.Instance.gameMode == PlayMode.Online)
 		{
-			repeatButton.SetActive(value: false);
-			charactersButton.SetActive(value: false);
+			repeatButton.SetActive(false);
+			charactersButton.SetActive(false);
 		}
 		// Unlike story and survival, versus shows the ad after every fight for players without a
 		// real purchase.

@@ -86,15 +86,15 @@ public class YesNoPopup : Popup
 	public void AcceptButtonAction()
 	{
 		// The specific event fires before OnResponse, and both run before Close.
-		this.OnPositiveResponse();
-		this.OnResponse(obj: true);
+		OnPositiveResponse();
+		OnResponse(true);
 		Close();
 	}
 
 	public void CancelButtonAction()
 	{
-		this.OnNegativeResponse();
-		this.OnResponse(obj: false);
+		OnNegativeResponse();
+		OnResponse(false);
 		Close();
 	}
 }
