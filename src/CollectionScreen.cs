@@ -89,7 +89,7 @@ public class CollectionScreen : BaseScreen
         characterSelectionButtonHolder.SortChildren<CharacterButton>((b1, b2) => b1.LinkedCharacter.Identifier - b2.LinkedCharacter.Identifier);
     }
 
-    internal void OnLanguageChanged(string x)
+    internal void OnLanguageChanged(string language)
     {
         // Nothing to refresh until a character has been selected.
         if (character != null)

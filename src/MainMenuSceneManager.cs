@@ -40,15 +40,14 @@ public class MainMenuSceneManager : MonoBehaviour
     #endregion
 
     #region Unity Methods
-    static Action zz;
     private void Awake()
     {
         SubscribeToEvents();
         // UFE keeps its delayed actions in a private static list that outlives scene loads.
         // Replacing it with an empty list here drops actions queued by the previous fight, so they
         // cannot fire inside the menu. This depends on the field name as it stands in UFE.
-        var fields = typeof(UFE).GetField("delayedSynchronizedActions",System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Static);
-        fields.SetValue(null,new List<DelayedAction>());
+        var field = typeof(UFE).GetField("delayedSynchronizedActions",System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Static);
+        field.SetValue(null,new List<DelayedAction>());
 
         // Progress is saved on every entry to the menu, so results that arrive from a fight or
         // another scene are stored before the player does anything else.

@@ -96,16 +96,16 @@ public class MainScreen : BaseScreen
     /// This will check the time stamp when the daily reward was shown and compare it with the current retrieved timestamp.
     /// If the current date is later than the stored one, then it will show the daily reward button.
     /// </summary>
-    /// <param name="obj"></param>
-    private void TimeManager_OnTimeRetrieved(TimeManagerResult obj)
+    /// <param name="currentTime"></param>
+    private void TimeManager_OnTimeRetrieved(TimeManagerResult currentTime)
     {
         // Whole calendar dates are compared, so a claim at 23:59 allows another just after
         // midnight.
-        lastTime = obj;
+        lastTime = currentTime;
         // This is the last known stored timestamp when a Daily Prize was retrieved
         DateTime storedTimestamp = Singleton<GameManager>.Instance.PersistentData.timestampOfLastDailyReward.ToDateTimeFromUnixMillisecs().Date;
         // This is the retrieved current timestamp
-        DateTime currentTimestamp = obj.AsDateTime.Date;
+        DateTime currentTimestamp = currentTime.AsDateTime.Date;
         // If the date has changed, then it will show the daily reward
         dailyRewardButton.SetActive(currentTimestamp > storedTimestamp);
     }

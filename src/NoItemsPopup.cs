@@ -37,17 +37,17 @@ public class NoItemsPopup : Popup
         }
     }
 
-    private void AdsManager_OnRewardFromVideoReceive(string obj)
+    private void AdsManager_OnRewardFromVideoReceive(string rewardIdentifier)
     {
         // A "heal" video grants one life capsule; a "revive" video grants one plutonium capsule;
         // each is saved before closing.
-        if (obj.EqualsIgnoreCase("heal"))
+        if (rewardIdentifier.EqualsIgnoreCase("heal"))
         {
             GameManager.Instance.PersistentData.lifeCapsules++;
             PriledexUnit.Storage.Current.Save(GameManager.Instance.PersistentData);
             Close();
         }
-        else if (obj.EqualsIgnoreCase("revive"))
+        else if (rewardIdentifier.EqualsIgnoreCase("revive"))
         {
             GameManager.Instance.PersistentData.plutoniumCapsules++;
             PriledexUnit.Storage.Current.Save(GameManager.Instance.PersistentData);

@@ -39,8 +39,8 @@ public class RewardCapsuleItemPopup : Popup {
             // For a character prize, ItemAmount is the level to grant, not a count.
             rewardedCharacterLevel = rewardCapsuleItem.ItemAmount;
 
-            GameCharacter testCharacter = GameManager.Instance.CharacterManager.GetCharacter(rewardedCharacterIdentifier);
-            characterButton.CharacterSprite = testCharacter.Portrait;
+            GameCharacter rewardedCharacter = GameManager.Instance.CharacterManager.GetCharacter(rewardedCharacterIdentifier);
+            characterButton.CharacterSprite = rewardedCharacter.Portrait;
             characterButton.SetLevel(rewardedCharacterLevel);
             // Display only; the character button must not react to taps here.
             characterButton.IsResponsive = false;
@@ -90,33 +90,33 @@ public class RewardCapsuleItemPopup : Popup {
                 {
                     // Gems for a duplicate at level 5 depend on the prize level: 1 gives 200, 2
                     // gives 400, 3 gives 800, 4 gives 1200, 5 gives 1600, anything else 100.
-                    string keyValue = "100";
+                    string gemAmount = "100";
                     if (rewardedCharacterLevel == 1)
                     {
-                        keyValue = "200";
+                        gemAmount = "200";
                     }
                     if (rewardedCharacterLevel == 2)
                     {
-                        keyValue = "400";
+                        gemAmount = "400";
                     }
                     if (rewardedCharacterLevel == 3)
                     {
-                        keyValue = "800";
+                        gemAmount = "800";
                     }
                     if (rewardedCharacterLevel == 4)
                     {
-                        keyValue = "1200";
+                        gemAmount = "1200";
                     }
                     if (rewardedCharacterLevel == 5)
                     {
-                        keyValue = "1600";
+                        gemAmount = "1600";
                     }
                     MessageBoxPopup popup = PopupManager.Instance.ShowPopup<MessageBoxPopup>();
                     popup.TitleText = Localization.GetStringFormatted("Popup.RepeatedHero.Title");
-                    popup.CaptionText = Localization.GetStringFormatted("Popup.RepeatedHero.Caption", (object)keyValue);
+                    popup.CaptionText = Localization.GetStringFormatted("Popup.RepeatedHero.Caption", (object)gemAmount);
                     // The caption shows the same string that is parsed and added, so they always
                     // agree.
-                    GameManager.Instance.PersistentData.gems += int.Parse(keyValue);
+                    GameManager.Instance.PersistentData.gems += int.Parse(gemAmount);
                 }
                 else
                 {

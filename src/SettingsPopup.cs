@@ -86,13 +86,13 @@ public class SettingsPopup : Popup
 
 	public void SearchAndOpenCheatsPanel()
 	{
-		GameObject gameObject = GameObject.FindGameObjectWithTag("CheatsPanel");
-		if (gameObject != null)
+		GameObject cheatsPanel = GameObject.FindGameObjectWithTag("CheatsPanel");
+		if (cheatsPanel != null)
 		{
-			CheatController component = gameObject.GetComponent<CheatController>();
-			if (component != null)
+			CheatController cheatController = cheatsPanel.GetComponent<CheatController>();
+			if (cheatController != null)
 			{
-				component.Show();
+				cheatController.Show();
 			}
 		}
 	}

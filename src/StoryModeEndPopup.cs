@@ -29,18 +29,18 @@ public class StoryModeEndPopup : Popup
 	{
 		base.Awake();
 		// A win means player 1 has more than zero life left.
-		bool flag = UFE.config.player1Character.currentLifePoints > 0f;
-		titleText.text = ((!flag) ? Localization.GetString("VersusMode.Title.Lose") : Localization.GetString("VersusMode.Title.Win"));
-		experienceText.text = ((!flag) ? Localization.GetStringFormatted("VersusMode.Experience.Lose") : Localization.GetStringFormatted("VersusMode.Experience.Win", Singleton<GameManager>.Instance.StoryModeManager.PerCombatExperience));
-		Singleton<GameManager>.Instance.PersistentData.AddExperiencePoints(Singleton<GameManager>.Instance.FightManager.PlayerGameCharacter.Identifier, (!flag) ? 0 : Singleton<GameManager>.Instance.StoryModeManager.PerCombatExperience);
-		if (flag)
+		bool won = UFE.config.player1Character.currentLifePoints > 0f;
+		titleText.text = ((!won) ? Localization.GetString("VersusMode.Title.Lose") : Localization.GetString("VersusMode.Title.Win"));
+		experienceText.text = ((!won) ? Localization.GetStringFormatted("VersusMode.Experience.Lose") : Localization.GetStringFormatted("VersusMode.Experience.Win", Singleton<GameManager>.Instance.StoryModeManager.PerCombatExperience));
+		Singleton<GameManager>.Instance.PersistentData.AddExperiencePoints(Singleton<GameManager>.Instance.FightManager.PlayerGameCharacter.Identifier, (!won) ? 0 : Singleton<GameManager>.Instance.StoryModeManager.PerCombatExperience);
+		if (won)
 		{
 			// On a win each other living team member gets the per-combat experience; the fighter got
 			// it above and dead members get 0.
-			foreach (GameTeamMember item in Singleton<GameManager>.Instance.StoryModeManager.PlayerTeam)
+			foreach (GameTeamMember member in Singleton<GameManager>.Instance.StoryModeManager.PlayerTeam)
 			{
-				int xp = (!item.IsDead && item.CharacterIdentifier != Singleton<GameManager>.Instance.FightManager.PlayerGameCharacter.Identifier) ? Singleton<GameManager>.Instance.StoryModeManager.PerCombatExperience : 0;
-				Singleton<GameManager>.Instance.PersistentData.AddExperiencePoints(item.CharacterIdentifier, xp);
+				int xp = (!member.IsDead && member.CharacterIdentifier != Singleton<GameManager>.Instance.FightManager.PlayerGameCharacter.Identifier) ? Singleton<GameManager>.Instance.StoryModeManager.PerCombatExperience : 0;
+				Singleton<GameManager>.Instance.PersistentData.AddExperiencePoints(member.CharacterIdentifier, xp);
 			}
 		}
 		// Stored as a fraction of max life, e.g. 60 of 200 gives 0.3, and saved into the chapter
@@ -48,7 +48,7 @@ public class StoryModeEndPopup : Popup
 		float healthRatio = UFE.config.player1Character.currentLifePoints / UFE.config.player1Character.lifePoints;
 		Singleton<GameManager>.Instance.StoryModeManager.PlayerTeam.SelectedMember.HealthRatio = healthRatio;
 		Singleton<GameManager>.Instance.PersistentData.currentChapterTeam = Singleton<GameManager>.Instance.StoryModeManager.PlayerTeam.ConvertToPersistentData();
-		if (flag)
+		if (won)
 		{
 			int identifier = Singleton<GameManager>.Instance.StoryModeManager.CurrentCombatNode.Identifier;
 			Singleton<GameManager>.Instance.PersistentData.AddTraversedStoryNode(identifier);

@@ -80,10 +80,10 @@ public class SurvivalModeEndPopup : Popup
 			titleText.text = Localization.GetString("SurvivalMode.Title.GameOver");
 			// Only game over writes experience: each of the three team slots gets the full
 			// accumulated survival amount.
-			for (int j = 0; j < 3; j++)
+			for (int i = 0; i < 3; i++)
 			{
-				Tuple<int, float> characterStatus2 = survivalModeManager.GetCharacterStatus(j);
-				Singleton<GameManager>.Instance.PersistentData.AddExperiencePoints(characterStatus2.Item1, survivalModeManager.CurrentExperiencePoints);
+				Tuple<int, float> characterStatus = survivalModeManager.GetCharacterStatus(i);
+				Singleton<GameManager>.Instance.PersistentData.AddExperiencePoints(characterStatus.Item1, survivalModeManager.CurrentExperiencePoints);
 			}
 			continueButton.SetActive(false);
 		}

@@ -33,29 +33,29 @@ public class VersusModeEndPopup : Popup
 	{
 		base.Awake();
 		// An online guest plays as player 2, so its own life decides the result.
-		float num = UFE.GetPlayer1().currentLifePoints;
+		float lifePoints = UFE.GetPlayer1().currentLifePoints;
 		if (Singleton<GameManager>.Instance.gameMode == PlayMode.Online && !Singleton<GameManager>.Instance.isNetworkHost)
 		{
-			num = UFE.GetPlayer2().currentLifePoints;
+			lifePoints = UFE.GetPlayer2().currentLifePoints;
 		}
 		// Life at or below 0.001 counts as a loss.
-		if (num > 0.001f)
+		if (lifePoints > 0.001f)
 		{
 			// Experience by foe level: below 2 gives 20, 2 to 3 gives 35, 4 or more gives 50.
-			int num2 = Singleton<GameManager>.Instance.FightManager.FoeEffectiveLevel;
-			int num3 = 20;
-			if (num2 >= 2)
+			int foeLevel = Singleton<GameManager>.Instance.FightManager.FoeEffectiveLevel;
+			int experience = 20;
+			if (foeLevel >= 2)
 			{
-				num3 = 35;
+				experience = 35;
 			}
-			if (num2 >= 4)
+			if (foeLevel >= 4)
 			{
-				num3 = 50;
+				experience = 50;
 			}
 			won = true;
-			Singleton<GameManager>.Instance.PersistentData.AddExperiencePoints(Singleton<GameManager>.Instance.FightManager.PlayerGameCharacter.Identifier, num3);
+			Singleton<GameManager>.Instance.PersistentData.AddExperiencePoints(Singleton<GameManager>.Instance.FightManager.PlayerGameCharacter.Identifier, experience);
 			titleText.text = Localization.GetString("VersusMode.Title.Win");
-			experienceText.text = Localization.GetStringFormatted("VersusMode.Experience.Win", num3);
+			experienceText.text = Localization.GetStringFormatted("VersusMode.Experience.Win", experience);
 		}
 		else
 		{
@@ -76,10 +76,10 @@ public class VersusModeEndPopup : Popup
 			}
 			else
 			{
-				BattleStats battleStats2 = battleStatsManager.BattleStats;
-				statsText_Left.text = Localization.GetStringFormatted(Localization.CurrentLanguage, "BattleStats.Hits", battleStats2.foeSuccessfulHits, battleStats2.selfSuccessfulHits).UnescapeBasic();
-				statsText_Right.text = Localization.GetStringFormatted(Localization.CurrentLanguage, "BattleStats.Accuracy", battleStats2.FoeHitRatio * 100f, battleStats2.SelfHitRatio * 100f).UnescapeBasic();
-				statsText_ComboInfo.text = Localization.GetStringFormatted("BattleStats.Combos", battleStats2.maximumCombo);
+				BattleStats battleStats = battleStatsManager.BattleStats;
+				statsText_Left.text = Localization.GetStringFormatted(Localization.CurrentLanguage, "BattleStats.Hits", battleStats.foeSuccessfulHits, battleStats.selfSuccessfulHits).UnescapeBasic();
+				statsText_Right.text = Localization.GetStringFormatted(Localization.CurrentLanguage, "BattleStats.Accuracy", battleStats.FoeHitRatio * 100f, battleStats.SelfHitRatio * 100f).UnescapeBasic();
+				statsText_ComboInfo.text = Localization.GetStringFormatted("BattleStats.Combos", battleStats.maximumCombo);
 			}
 		}
 		ControlFreak2.CF2Input.activeRig.ShowOrHideTouchControls(false, true);
