@@ -365,7 +365,7 @@ public class MainMenuSceneManager : MonoBehaviour
         // -1 means the slot is free, and only then can a new training start.
         if (Singleton<GameManager>.Instance.PersistentData.trainingCharacterIdentifier >= 0)
         {
-            Popup popup = Singleton<PopupManager>.Instance.ShowPopup<TrainingOccupiedPopup>();
+            Singleton<PopupManager>.Instance.ShowPopup<TrainingOccupiedPopup>();
         }
         else
         {

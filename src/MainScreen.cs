@@ -115,9 +115,9 @@ public class MainScreen : BaseScreen
     /// </summary>
     public void ShowAchievements()
     {
-        if (PriledexEntity.PriledexUnit.Achievements.Current.HasOwnGUI)
+        if (Achievements.Current.HasOwnGUI)
         {
-            PriledexEntity.PriledexUnit.Achievements.Current.ShowOwnGUI();
+            Achievements.Current.ShowOwnGUI();
         }
     }
 }

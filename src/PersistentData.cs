@@ -16,7 +16,7 @@ public class PersistentData
     /// <summary>
     /// Training lasts 144 minutes.
     /// </summary>
-    public const double trainingMinutes = 144;
+    public const float trainingMinutes = 144;
 
     public bool soundOn = true;
     public bool musicOn = true;

@@ -53,8 +53,7 @@ public class PopupManager : Singleton<PopupManager>
 
                 OnPopupOpen.Invoke(popup);
 
-                T popupAsT = popup.GetComponent<T>();
-                return popupAsT;
+                return popup.GetComponent<T>();
             }
         }
 

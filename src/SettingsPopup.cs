@@ -42,7 +42,7 @@ public class SettingsPopup : Popup
 	{
 		base.Awake();
 		// Any language other than "es" shows the English icon.
-		languageIcon.sprite = ((!Localization.CurrentLanguage.EqualsIgnoreCase("es")) ? enIcon : esIcon);
+		languageIcon.sprite = Localization.CurrentLanguage.EqualsIgnoreCase("es") ? esIcon : enIcon;
 		musicToggle.isOn = Singleton<GameManager>.Instance.PersistentData.musicOn;
 		soundToggle.isOn = Singleton<GameManager>.Instance.PersistentData.soundOn;
 		effectsToggle.isOn = Singleton<GameManager>.Instance.PersistentData.effectsOn;
@@ -121,14 +121,14 @@ public class SettingsPopup : Popup
 	{
 		Singleton<GameManager>.Instance.PersistentData.musicOn = active;
 		Singleton<AudioManager>.Instance.MusicMuted = !active;
-		UFE.SetMusicVolume((!active) ? 0f : 1f);
+		UFE.SetMusicVolume(active ? 1f : 0f);
 	}
 
 	public void SoundSwitch(bool active)
 	{
 		Singleton<GameManager>.Instance.PersistentData.soundOn = active;
 		Singleton<AudioManager>.Instance.EffectSoundMuted = !active;
-		UFE.SetSoundFXVolume((!active) ? 0f : 1f);
+		UFE.SetSoundFXVolume(active ? 1f : 0f);
 	}
 
 	/// <summary>
@@ -138,9 +138,7 @@ public class SettingsPopup : Popup
 	{
 		Singleton<GameManager>.Instance.PersistentData.effectsOn = active;
 		Camera.main.transform.GetChild(0).gameObject.SetActive(active);
-		Camera main = Camera.main;
-		cakeslice.OutlineEffect outlineEffect = main.GetComponent<cakeslice.OutlineEffect>();
-		outlineEffect.enabled = active;
+		Camera.main.GetComponent<cakeslice.OutlineEffect>().enabled = active;
 	}
 
 	public void Connect()
@@ -169,10 +167,10 @@ public class SettingsPopup : Popup
 		case StorageAdapterRequestResult.Fail:
 		{
 			MessageBoxPopup messageBoxPopup = Singleton<PopupManager>.Instance.ShowPopup<MessageBoxPopup>();
-			messageBoxPopup.TitleText = ((!(Localization.CurrentLanguage == "es")) ? "Connection error" : "Error de conexión");
-			messageBoxPopup.CaptionText = ((!(Localization.CurrentLanguage == "es")) ? "Couldn't connect to Google Play Services. " : "No se ha podido conectar con Google Play Services. ");
+			messageBoxPopup.TitleText = Localization.CurrentLanguage == "es" ? "Error de conexión" : "Connection error";
+			messageBoxPopup.CaptionText = Localization.CurrentLanguage == "es" ? "No se ha podido conectar con Google Play Services. " : "Couldn't connect to Google Play Services. ";
 			messageBoxPopup.CaptionText += data.ToString();
-			messageBoxPopup.ButtonText = ((!(Localization.CurrentLanguage == "es")) ? "OK" : "Aceptar");
+			messageBoxPopup.ButtonText = Localization.CurrentLanguage == "es" ? "Aceptar" : "OK";
 			break;
 		}
 		case StorageAdapterRequestResult.Success:

@@ -30,9 +30,9 @@ public class StoryModeEndPopup : Popup
 		base.Awake();
 		// A win means player 1 has more than zero life left.
 		bool won = UFE.config.player1Character.currentLifePoints > 0f;
-		titleText.text = ((!won) ? Localization.GetString("VersusMode.Title.Lose") : Localization.GetString("VersusMode.Title.Win"));
-		experienceText.text = ((!won) ? Localization.GetStringFormatted("VersusMode.Experience.Lose") : Localization.GetStringFormatted("VersusMode.Experience.Win", Singleton<GameManager>.Instance.StoryModeManager.PerCombatExperience));
-		Singleton<GameManager>.Instance.PersistentData.AddExperiencePoints(Singleton<GameManager>.Instance.FightManager.PlayerGameCharacter.Identifier, (!won) ? 0 : Singleton<GameManager>.Instance.StoryModeManager.PerCombatExperience);
+		titleText.text = won ? Localization.GetString("VersusMode.Title.Win") : Localization.GetString("VersusMode.Title.Lose");
+		experienceText.text = won ? Localization.GetStringFormatted("VersusMode.Experience.Win", Singleton<GameManager>.Instance.StoryModeManager.PerCombatExperience) : Localization.GetStringFormatted("VersusMode.Experience.Lose");
+		Singleton<GameManager>.Instance.PersistentData.AddExperiencePoints(Singleton<GameManager>.Instance.FightManager.PlayerGameCharacter.Identifier, won ? Singleton<GameManager>.Instance.StoryModeManager.PerCombatExperience : 0);
 		if (won)
 		{
 			// On a win each other living team member gets the per-combat experience; the fighter got

@@ -35,7 +35,7 @@ public abstract class StoryNode : MonoBehaviour
         get { return identifier; }
     }
 
-    public System.Collections.Generic.IList<StoryNode> PreviousNodes
+    public IList<StoryNode> PreviousNodes
     {
         // The read-only wrapper stops callers from changing the list, yet still shows later
         // changes made by the node.

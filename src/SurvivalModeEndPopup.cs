@@ -61,7 +61,7 @@ public class SurvivalModeEndPopup : Popup
 		{
 			winGroup.ShowAndActivate();
 			defeatGroup.HideAndDeactivate();
-			titleText.text = ((!survivalModeManager.LastBattleWasVictory) ? Localization.GetString("SurvivalMode.Title.Lose") : Localization.GetString("SurvivalMode.Title.Win"));
+			titleText.text = survivalModeManager.LastBattleWasVictory ? Localization.GetString("SurvivalMode.Title.Win") : Localization.GetString("SurvivalMode.Title.Lose");
 			for (int i = 0; i < characterPortraits.Count; i++)
 			{
 				Tuple<int, float> characterStatus = survivalModeManager.GetCharacterStatus(i);

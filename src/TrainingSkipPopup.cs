@@ -38,7 +38,7 @@ public class TrainingSkipPopup : Popup
 	public void SkipFullRequestAction()
 	{
 		Singleton<GameManager>.Instance.PersistentData.gems -= trainingSkipCost;
-		Singleton<GameManager>.Instance.PersistentData.DecreaseTrainingTime(144f);
+		Singleton<GameManager>.Instance.PersistentData.DecreaseTrainingTime(PersistentData.trainingMinutes);
 		PriledexUnit.Storage.Current.Save(Singleton<GameManager>.Instance.PersistentData);
 		Singleton<ScreenManager>.Instance.GetDecorationOfType<UpperBarDecoration>().UpdateUI();
 		Close();
